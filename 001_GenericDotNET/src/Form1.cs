@@ -305,6 +305,7 @@ namespace Generic_DotNET
 
 			try
 			{
+				Doc_ReloadStartupDoc();
 			}
 			catch (Exception Ex)
 			{
@@ -598,6 +599,22 @@ namespace Generic_DotNET
 				//errors cause problems in WinForms events - just ignore them.
 			}
 
+		}
+
+		private void bt_WatchDrop_Click(object sender, System.EventArgs e)
+		{
+			try
+			{
+				//tell us about every shape added to the page in the window
+				WatchPage = (Microsoft.Office.Interop.Visio.Page)VDC1.Window.Page;
+				WatchPage.ShapeAdded += new EPage_ShapeAddedEventHandler(WatchPage_ShapeAdded);
+			}
+			catch (Exception Ex)
+			{
+				//only needed for WinForms events
+				string Msg = "bt_WatchDrop_Click: " + Ex.Message;
+				MessageBox.Show(Msg);
+			}
 		}
 
 		private void WatchPage_ShapeAdded(Microsoft.Office.Interop.Visio.Shape AShape)
