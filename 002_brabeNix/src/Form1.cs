@@ -591,10 +591,10 @@ namespace brabeNix
 			OKToDrag = false;
 			if (DragState == 1)		// about to drag an item
 			{
-				// A drag starts only when the pointer has moved more than 3 pixels sideways and
-				// not at all vertically. For example, a press at (10,20) followed by a move to
-				// (14,20) starts a drag, but a move to (14,21) does not.
-				if (((Math.Abs(MouseDownX - e.X)) > 3) && ((Math.Abs(MouseDownY - e.Y)) < 1))
+				// A drag starts when the pointer has moved more than 3 pixels sideways and less
+				// than 3 vertically. For example, a press at (10,20) followed by a move to
+				// (14,21) starts a drag, but a move to (14,23) does not.
+				if (((Math.Abs(MouseDownX - e.X)) > 3) && ((Math.Abs(MouseDownY - e.Y)) < 3))
 					OKToDrag = true;
 			}
 			if (OKToDrag)
