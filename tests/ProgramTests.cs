@@ -23,15 +23,6 @@ public class ProgramTests
 	</Pages>
 </VisioDocument>";
 
-	static string Temp(string name, string text)
-	{
-		string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
-		if (text != null)
-			File.WriteAllText(Path.Combine(dir, name), text);
-		return Path.Combine(dir, name);
-	}
-
 	static double[] Fills(Page page)
 	{
 		return page.Shapes.Cast<Shape>().Select(s => s.get_Cells("FillForegnd").ResultIU).ToArray();
@@ -52,9 +43,9 @@ public class ProgramTests
 	[Theory, MemberData(nameof(Programs))]
 	public void OpenSaveAndSaveAs_KeepTheDrawing(Type form)
 	{
-		string path = Temp("two.vdx", TwoPages), copy = Temp("copy.vdx", null);
 		using (Ui ui = new Ui(form))
 		{
+			string path = ui.Write("two.vdx", TwoPages), copy = Path.Combine(ui.Folder, "copy.vdx");
 			ui.Click("mi_Open", path);
 			Assert.Equal(new[] { "a", "b" }, Ui.Texts(ui.Page));
 			ui.Page.Shapes[2].get_Cells("FillForegnd").ResultIU = 6;
@@ -80,9 +71,9 @@ public class ProgramTests
 	{
 		using (Ui ui = new Ui(form))
 		{
-			ui.Click("mi_Open", Temp("two.vdx", TwoPages));
+			ui.Click("mi_Open", ui.Write("two.vdx", TwoPages));
 			ui.Modals.Clear();
-			ui.Click("mi_Open", Temp("notes.vdx", "no drawing here"));
+			ui.Click("mi_Open", ui.Write("notes.vdx", "no drawing here"));
 			Assert.Contains("mi_Open_Click", ui.Modals[1]);
 			ui.Modals.Clear();
 			ui.Click("mi_Save");
@@ -93,9 +84,9 @@ public class ProgramTests
 	[Theory, MemberData(nameof(Programs))]
 	public void ClearDoc_LeavesOneEmptyPage_AndSaveAsksForAName(Type form)
 	{
-		string path = Temp("two.vdx", TwoPages);
 		using (Ui ui = new Ui(form))
 		{
+			string path = ui.Write("two.vdx", TwoPages);
 			ui.Click("mi_Open", path);
 			ui.Click("mi_Clear");
 			Assert.Equal(1, ui.Vdc.Document.Pages.Count);
@@ -113,7 +104,7 @@ public class ProgramTests
 		using (Ui ui = new Ui(form))
 		{
 			string[] start = Ui.Texts(ui.Page);
-			ui.Click("mi_Open", Temp("two.vdx", TwoPages));
+			ui.Click("mi_Open", ui.Write("two.vdx", TwoPages));
 			ui.Click("mi_New");
 			Assert.Equal(start, Ui.Texts(ui.Page));
 			ui.Modals.Clear();

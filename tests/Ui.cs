@@ -21,6 +21,11 @@ public class Ui : IDisposable
 	/// </summary>
 	public readonly List<string> Modals = new List<string>();
 
+	/// <summary>
+	/// A new empty folder for this test's files.
+	/// </summary>
+	public readonly string Folder = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+
 	public Ui(Type form)
 	{
 		Form = (Form)Activator.CreateInstance(form);
@@ -28,6 +33,12 @@ public class Ui : IDisposable
 		Form.Location = new System.Drawing.Point(0, 0);
 		Form.Show();
 		Pump(200);
+	}
+
+	public string Write(string name, string text)
+	{
+		System.IO.File.WriteAllText(System.IO.Path.Combine(Folder, name), text);
+		return System.IO.Path.Combine(Folder, name);
 	}
 
 	public T Get<T>(string name)
@@ -56,7 +67,10 @@ public class Ui : IDisposable
 	/// </summary>
 	public void Click(string name, string path = null)
 	{
-		Timer timer = new Timer { Interval = 100 };
+		// the dialogs list only the file's own folder, so that they are ready when answered
+		foreach (string dialog in new[] { "openFileDialog1", "saveFileDialog1" })
+			Get<FileDialog>(dialog).InitialDirectory = path == null ? Folder : System.IO.Path.GetDirectoryName(path);
+		Timer timer = new Timer { Interval = 200 };
 		timer.Tick += (s, e) =>
 		{
 			foreach (Form f in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
@@ -128,5 +142,6 @@ public class Ui : IDisposable
 	public void Dispose()
 	{
 		Form.Dispose();
+		System.IO.Directory.Delete(Folder, true);
 	}
 }
