@@ -153,10 +153,10 @@ namespace AxMicrosoft.Office.Interop.VisOcx
 
 		static Color FillColor(Shape s)
 		{
-			XElement cell = s.get_Cells("FillForegnd").Element;
-			if (cell != null && cell.Value.StartsWith("#"))
-				return ColorTranslator.FromHtml(cell.Value);
-			int index = (int)(s.get_Cells("FillForegnd").Read() ?? 1);
+			Cell fill = s.get_Cells("FillForegnd");
+			if (fill.Element != null && fill.Element.Value.StartsWith("#"))
+				return ColorTranslator.FromHtml(fill.Element.Value);
+			int index = (int)(fill.Read() ?? 1);
 			return index >= 0 && index < Palette.Length ? Palette[index] : Color.White;
 		}
 
@@ -188,15 +188,16 @@ namespace AxMicrosoft.Office.Interop.VisOcx
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
 			base.OnMouseMove(e);
-			PointF? p = ToPage(e.Location);
 			if (pressed != null && e.Button == MouseButtons.Left)
 			{
 				// dragging a master from the docked stencil, as a user drops a shape
 				Master m = pressed;
 				pressed = null;
 				DoDragDrop(new DataObject(m), DragDropEffects.Copy);
+				return;
 			}
-			else if (p != null && MouseMoveEvent != null)
+			PointF? p = ToPage(e.Location);
+			if (p != null && MouseMoveEvent != null)
 				MouseMoveEvent(this, new EVisOcx_MouseMoveEvent(p.Value.X, p.Value.Y));
 		}
 
