@@ -541,6 +541,7 @@ namespace brabeNix
 				}
 				catch
 				{
+					StencilDoc = null;
 				}
 				if (StencilDoc == null)
 				{
