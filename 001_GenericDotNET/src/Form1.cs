@@ -13,32 +13,32 @@ namespace Generic_DotNET
 	/// <summary>
 	/// Summary description for Form1.
 	/// </summary>
-	public partial class Form1 : System .Windows .Forms .Form
+	public partial class Form1 : System.Windows.Forms.Form
 	{
 		private	 System.Random MyRandom = new Random();
 		const string StartDocName = "MyStartDoc.vdx";
 
-		private global::System.Windows.Forms.Panel pa_Top;
-		private global::System.Windows.Forms.Panel pa_Main;
-		private global::System.Windows.Forms.Button bt_TidyWindows;
-		private global::System.Windows.Forms.MainMenu mainMenu1;
-		private global::System.Windows.Forms.MenuItem mh_File;
-		private global::System.Windows.Forms.MenuItem mi_New;
-		private global::System.Windows.Forms.MenuItem mi_Open;
-		private global::System.Windows.Forms.MenuItem mi_Save;
-		private global::System.Windows.Forms.MenuItem menuItem5;
-		private global::System.Windows.Forms.MenuItem mi_Quit;
-		private global::System.Windows.Forms.Button bt_OpenBasicShapes;
-		private global::System.Windows.Forms.Button bt_RandomColors;
-		private global::System.Windows.Forms.MenuItem mi_Clear;
-		private global::System.Windows.Forms.OpenFileDialog openFileDialog1;
-		private global::System.Windows.Forms.SaveFileDialog saveFileDialog1;
-		private global::System.Windows.Forms.MenuItem mi_SaveAs;
-		private global::System.Windows.Forms.CheckBox ck_TrackMouse;
-		private global::System.Windows.Forms.Label lb_Shape;
-		private global::System.Windows.Forms.Button bt_WatchDrop;
+		private System.Windows.Forms.Panel pa_Top;
+		private System.Windows.Forms.Panel pa_Main;
+		private System.Windows.Forms.Button bt_TidyWindows;
+		private System.Windows.Forms.MainMenu mainMenu1;
+		private System.Windows.Forms.MenuItem mh_File;
+		private System.Windows.Forms.MenuItem mi_New;
+		private System.Windows.Forms.MenuItem mi_Open;
+		private System.Windows.Forms.MenuItem mi_Save;
+		private System.Windows.Forms.MenuItem menuItem5;
+		private System.Windows.Forms.MenuItem mi_Quit;
+		private System.Windows.Forms.Button bt_OpenBasicShapes;
+		private System.Windows.Forms.Button bt_RandomColors;
+		private System.Windows.Forms.MenuItem mi_Clear;
+		private System.Windows.Forms.OpenFileDialog openFileDialog1;
+		private System.Windows.Forms.SaveFileDialog saveFileDialog1;
+		private System.Windows.Forms.MenuItem mi_SaveAs;
+		private System.Windows.Forms.CheckBox ck_TrackMouse;
+		private System.Windows.Forms.Label lb_Shape;
+		private System.Windows.Forms.Button bt_WatchDrop;
 		private AxMicrosoft.Office.Interop.VisOcx.AxDrawingControl VDC1;
-		private global::System.Windows.Forms.Label lb_Mouse;
+		private System.Windows.Forms.Label lb_Mouse;
         private string HomeDir;
         private string LastOpenedDoc;
 		/// <summary>
@@ -117,7 +117,7 @@ namespace Generic_DotNET
 			this.pa_Top.Controls.Add(this.bt_RandomColors);
 			this.pa_Top.Controls.Add(this.bt_OpenBasicShapes);
 			this.pa_Top.Controls.Add(this.bt_TidyWindows);
-			this.pa_Top.Dock = global::System.Windows.Forms.DockStyle.Top;
+			this.pa_Top.Dock = System.Windows.Forms.DockStyle.Top;
 			this.pa_Top.Location = new System.Drawing.Point(0, 0);
 			this.pa_Top.Name = "pa_Top";
 			this.pa_Top.Size = new System.Drawing.Size(472, 56);
@@ -186,7 +186,7 @@ namespace Generic_DotNET
 			// pa_Main
 			// 
 			this.pa_Main.Controls.Add(this.VDC1);
-			this.pa_Main.Dock = global::System.Windows.Forms.DockStyle.Fill;
+			this.pa_Main.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.pa_Main.Location = new System.Drawing.Point(0, 56);
 			this.pa_Main.Name = "pa_Main";
 			this.pa_Main.Size = new System.Drawing.Size(472, 395);
@@ -259,7 +259,7 @@ namespace Generic_DotNET
 			// VDC1
 			// 
 			this.VDC1.ContainingControl = this;
-			this.VDC1.Dock = global::System.Windows.Forms.DockStyle.Fill;
+			this.VDC1.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.VDC1.Enabled = true;
 			this.VDC1.Location = new System.Drawing.Point(0, 0);
 			this.VDC1.Name = "VDC1";
