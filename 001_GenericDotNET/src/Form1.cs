@@ -493,7 +493,7 @@ namespace Generic_DotNET
 					case 8:
 					case 128:
 					case (Int16)VisWinTypes.visStencil:
-					case 7:
+					case (Int16)VisWinTypes.visDockedStencilBuiltIn:
 						//don't touch it...
 						break;
 					default:

@@ -53,7 +53,6 @@ namespace brabeNix
 		// further window types that stay visible when tidying windows
 		const Microsoft.Office.Interop.Visio.VisWinTypes KeepWinType_8   = (Microsoft.Office.Interop.Visio.VisWinTypes) 8;
 		const Microsoft.Office.Interop.Visio.VisWinTypes KeepWinType_128 = (Microsoft.Office.Interop.Visio.VisWinTypes) 128;
-		const Microsoft.Office.Interop.Visio.VisWinTypes KeepWinType_7   = (Microsoft.Office.Interop.Visio.VisWinTypes) 7;
 
 		private string HomeDir;
 		private string LastOpenedDoc;
@@ -457,9 +456,9 @@ namespace brabeNix
 				{
 					WinCont = null;
 				}
-				// Drawing, stencil and the three numbered window types stay visible and their
-				// child windows are visited. Any other window is hidden, and its children are not
-				// visited.
+				// Drawing, stencil, docked stencil and the two numbered window types stay visible
+				// and their child windows are visited. Any other window is hidden, and its children
+				// are not visited.
 				switch ((Microsoft.Office.Interop.Visio.VisWinTypes) StartWin.Type)
 				{
 					case Microsoft.Office.Interop.Visio.VisWinTypes.visDrawing    :
@@ -470,7 +469,7 @@ namespace brabeNix
 						break;
 					case KeepWinType_128 :
 						break;
-					case KeepWinType_7   :
+					case Microsoft.Office.Interop.Visio.VisWinTypes.visDockedStencilBuiltIn :
 						break;
 					default:
 						StartWin.Visible = false;
